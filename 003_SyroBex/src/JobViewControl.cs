@@ -14,10 +14,6 @@ namespace SyroBex {
   using SyroBex.Events;
   using SyroBex.TreeModel;
 
-  using SyroBex.Port;
-  using SyroBex.Port.Tool;
-
-  using SyroBex.ELLELIABlackBoardService;
   using SyroBex.ELLELIAExperimentService;
   using SyroBex.ELLELIATicketServer;
 

@@ -41,4 +41,28 @@ namespace SyroBex.Events
 		/// </summary>
 		public byte[] Result {get {return result;}}
 	}
+
+
+	/// <summary>
+	/// represents a ResultEvent with a text result
+	/// </summary>
+	public class StringResultEvent : ResultEvent {
+		private string result;
+		public StringResultEvent(string name, string type, string ticket, string result) : base(name,type,ticket) {
+			this.result = result;
+		}
+		public string Result {get {return result;}}
+	}
+
+
+	/// <summary>
+	/// represents a ResultEvent whose result is shown in a web page
+	/// </summary>
+	public class WebResultEvent : ResultEvent {
+		private string url;
+		public WebResultEvent(string name, string type, string ticket, string url) : base(name,type,ticket) {
+			this.url = url;
+		}
+		public string Url {get {return url;}}
+	}
 }
