@@ -95,8 +95,8 @@ namespace SyroBex
                     cep = null;
                     cur = null;
                 }
-                // Every pattern is tried, and the last one that matches wins, so the order in
-                // ErrorPatterns decides ties.
+                // The patterns are tried in the order of ErrorPatterns, and the first one that
+                // matches wins.
                 foreach (CompilerErrorPattern cep_it in patterns)
                 {
                     CompilerOutputItem coi = cep_it.Match(it_line);
@@ -105,6 +105,7 @@ namespace SyroBex
                         cep = cep_it;
                         // save current line to compare with extra line in the next iteration
                         cur = coi;
+                        break;
                     }
                 }
             }

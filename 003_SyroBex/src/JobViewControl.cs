@@ -1192,15 +1192,14 @@ namespace SyroBex {
     }
 
     /// <remarks>
-    /// Returns the first result of the job for the given ticket (which should exist of course).
+    /// Returns the result with the given name of the job for the given ticket, or null when it has none.
     /// </remarks>
     public Result getResult(string ticket, string name) {
       Job job = getJob(ticket);
       if (job != null) {
-	// The name argument is not used: the first child of the job is returned, or null when the job
-	// has no results.
 	foreach (Result rt in job.Nodes) {
-	  return rt;
+	  if (rt.Name == name)
+	    return rt;
 	}
       }
       return null;

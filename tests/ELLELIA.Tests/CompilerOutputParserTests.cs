@@ -68,6 +68,15 @@ namespace ELLELIA.Tests
         }
 
         [Fact]
+        public void PatternMovedToTheTopWinsOverALaterMatch()
+        {
+            Configuration config = new Configuration("unused");
+            config.ErrorPatterns.Insert(0, new CompilerErrorPattern("Mine", "^(?<filename>[^(]+)\\((?<line>\\d+),(?<column>\\d+)\\): error (?<message>.+)$", "", ""));
+            CompilerOutputItem[] items = new CompilerOutputParser(config.ErrorPatterns, config.CodeLinesOverhead).Parse(null, "T1", "a.cs(5,10): error CS1002: ; expected");
+            Assert.Equal("CS1002: ; expected", items[0].Message);
+        }
+
+        [Fact]
         public void UnmatchedLinesBadLineNumbersAndEmptyOutputGiveNoItems()
         {
             Assert.Empty(Parse("Pendulum", "Compilation failed: 1 error(s), 0 warnings\n"));
