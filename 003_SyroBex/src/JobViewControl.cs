@@ -40,6 +40,8 @@ namespace SyroBex {
 
   public delegate void ClearNodesHandler(TreeNodeCollection nodes);
 
+  public delegate void SelectNodeHandler(TreeNode node);
+
   public class JobViewControl : System.Windows.Forms.UserControl {
 
     // ***** constants ****
@@ -117,13 +119,13 @@ namespace SyroBex {
 
     /// <summary>
     /// The update thread is stopped with AbortType.EXIT before the controls are disposed, so it
-    /// does not keep invoking onto a disposed tree. Interrupt can throw ThreadStateException
-    /// depending on thread state, so Abort is retried in the catch.
+    /// does not keep invoking onto a disposed tree. Abort alone also wakes a sleeping thread; an
+    /// Interrupt before it crashes Mono's runtime. Abort can throw ThreadStateException depending
+    /// on thread state, so it is retried in the catch.
     /// </summary>
     protected override void Dispose(bool disposing){
       try {
         if (updateThread != null && updateThread.IsAlive) {
-          updateThread.Interrupt();
           updateThread.Abort(AbortType.EXIT);
         }
       }
@@ -662,9 +664,7 @@ namespace SyroBex {
 		      if (ticket == LastSentJobTicket) {
 			LastSentJobNode = jobForTicket;
 			LastSentJobTicket = "";
-			LastSentJobNode.BackColor = LastSentHighlightColor;
-			LastSentJobNode.Parent.Expand();
-			LastSentJobNode.ExpandAll();
+			treeView1.Invoke(new MethodInvoker(highlightLastSentJobCallback));
 		      }
 		    }
 		    catch(InvalidOperationException)
@@ -691,9 +691,7 @@ namespace SyroBex {
 		  if (ticket == LastSentJobTicket) {
 		    LastSentJobNode = jobForTicket;
 		    LastSentJobTicket = "";
-		    LastSentJobNode.BackColor = LastSentHighlightColor;
-		    LastSentJobNode.Parent.Expand();
-  		    LastSentJobNode.ExpandAll();
+		    treeView1.Invoke(new MethodInvoker(highlightLastSentJobCallback));
 		  }
 		}
 		catch(InvalidOperationException)
@@ -1076,7 +1074,6 @@ namespace SyroBex {
       // STOP ends the thread; startUpdateProcess can later create a new one because it checks
       // IsAlive.
       if (updateThread != null && updateThread.IsAlive) {
-	updateThread.Interrupt();
 	updateThread.Abort(AbortType.STOP);
       }
     }    
@@ -1085,10 +1082,9 @@ namespace SyroBex {
     /// Needs to be called whenever the URL configuration is changed by calling the setter for the configuration.
     /// </remarks>
     public void NetConfigurationChanged() {
-      // Interrupt, then abort with CONFIG_CHANGED: the thread survives, clears the tree and
-      // refreshes against the new URLs. Calling this when no thread runs does nothing.
+      // Abort with CONFIG_CHANGED: the thread survives, clears the tree and refreshes against the
+      // new URLs. Calling this when no thread runs does nothing.
       if (updateThread != null && updateThread.IsAlive) {
-	updateThread.Interrupt();
 	updateThread.Abort(AbortType.CONFIG_CHANGED);
       }	 
     }
@@ -1277,6 +1273,13 @@ namespace SyroBex {
 
     private void clearNodesCallback(TreeNodeCollection nodes) {
       nodes.Clear();
+    }
+
+    // Expanding scrolls the tree, which only its own thread may do.
+    private void highlightLastSentJobCallback() {
+      LastSentJobNode.BackColor = LastSentHighlightColor;
+      LastSentJobNode.Parent.Expand();
+      LastSentJobNode.ExpandAll();
     }
 
     /// <summary>

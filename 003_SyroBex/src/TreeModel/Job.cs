@@ -153,7 +153,7 @@ namespace SyroBex.TreeModel {
 		    if ((jvc.LastSentJobTicket != "" && jvc.LastSentJobTicket == ticket) || 
 			(jvc.LastSentJobNode != null && jvc.LastSentJobNode == this)) {
 		      jvc.showCompilerResult(this, r);
-                      jvc.Tree.SelectedNode = r;
+                      jvc.Tree.Invoke(new SelectNodeHandler(selectNodeCallback), new object[] { r });
 		    }
 		} catch (System.InvalidOperationException) {
 		  // ignore exceptions for invisible JobViewControls
@@ -188,6 +188,10 @@ namespace SyroBex.TreeModel {
 
     void addNodeCallback(TreeNode node, TreeNodeCollection childs) {
       childs.Add(node);
+    }
+
+    void selectNodeCallback(TreeNode node) {
+      node.TreeView.SelectedNode = node;
     }
 
     public string Ticket {
