@@ -102,12 +102,21 @@ namespace ELLELIA.Tests
         }
 
         [Fact]
-        public void WrongPasswordLogsLoginError()
+        public void WrongPasswordLogsLoginErrorUntilOptionsChangeIt()
         {
             using (ViewHost host = StartView("wrong"))
             {
                 Assert.True(ViewHost.WaitFor(delegate { return host.Log.Contains("Login error."); }, 20));
                 Assert.Null(host.View.sendJob("Lego Simulator", GoodCode));
+
+                ViewHost.OnNextForm<OptionsForm>(delegate(OptionsForm f)
+                {
+                    f.Controls["textBoxPassword"].Text = ServicesHost.Password;
+                    ((Button)f.Controls["okbutton"]).PerformClick();
+                });
+                host.View.showOptions();
+                Assert.True(ViewHost.WaitFor(delegate { return host.Log.Contains("No tickets available."); }, 20));
+                Assert.True(host.View.UpdateProcessRunning);
             }
         }
     }
