@@ -82,6 +82,52 @@ namespace ELLELIAAddin
 			}
 			return null;
 		} // end of method getCommandBar
+		/// <summary>Implements the OnConnection method of the IDTExtensibility2 interface. Receives notification that the Add-in is being loaded.</summary>
+		/// <param term='application'>Root object of the host application.</param>
+		/// <param term='connectMode'>Describes how the Add-in is being loaded.</param>
+		/// <param term='addInInst'>Object representing this Add-in.</param>
+		/// <seealso class='IDTExtensibility2' />
+		public void OnConnection(object application, Extensibility.ext_ConnectMode connectMode, object addInInst, ref System.Array custom)
+		{
+			applicationObject = (_DTE)application;
+			addInInstance = (AddIn)addInInst;
+			addedTaskItems = new Hashtable();
+			openCodeWindows = new Hashtable();
+
+			outputWindow = (OutputWindow)applicationObject.Windows.Item(EnvDTE.Constants.vsWindowKindOutput).Object;
+			outputWindowPane = outputWindow.OutputWindowPanes.Add("ELLELIA");
+
+			taskListEvents = applicationObject.Events.get_TaskListEvents("");
+			taskListEvents.TaskNavigated += new _dispTaskListEvents_TaskNavigatedEventHandler(taskListEvents_TaskNavigated);
+			windowsEvents = applicationObject.Events.get_WindowEvents(null);
+			windowsEvents.WindowClosing += new _dispWindowEvents_WindowClosingEventHandler(windowsEvents_WindowClosing);
+			windowsEvents.WindowActivated += new _dispWindowEvents_WindowActivatedEventHandler(windowsEvents_WindowActivated);
+
+			elleliaToolBar = getCommandBar("Distributed Control Lab");
+			if (elleliaToolBar == null)
+				elleliaToolBar = (Microsoft.Office.Core.CommandBar)applicationObject.Commands.AddCommandBar("Distributed Control Lab", vsCommandBarType.vsCommandBarTypeToolbar, null, 1);
+			string[] shortNames = { SHORT_COMMAND_EXEC_JOB, SHORT_COMMAND_SHOW_JOB_VIEW, SHORT_COMMAND_OPTIONS };
+			string[] captions = { EXEC_JOB_CAPTION, SHOW_JOB_VIEW_CAPTION, OPTIONS_CAPTION };
+			object[] contextGUIDS = new object[] { };
+			for (int i = 0; i < shortNames.Length; i++)
+			{
+				Command command = getCommand(PROG_ID + "." + shortNames[i]);
+				if (command == null)
+					command = applicationObject.Commands.AddNamedCommand(addInInstance, shortNames[i], captions[i], captions[i], true, 0, ref contextGUIDS,
+						(int)vsCommandStatus.vsCommandStatusSupported + (int)vsCommandStatus.vsCommandStatusEnabled);
+				if (getCommandBarControl(captions[i], elleliaToolBar) == null)
+					command.AddControl(elleliaToolBar, i + 1);
+			}
+		}
+
+		/// <summary>Implements the OnDisconnection method of the IDTExtensibility2 interface. Receives notification that the Add-in is being unloaded.</summary>
+		/// <param term='disconnectMode'>Describes how the Add-in is being unloaded.</param>
+		/// <param term='custom'>Array of parameters that are host application specific.</param>
+		/// <seealso class='IDTExtensibility2' />
+		public void OnDisconnection(Extensibility.ext_DisconnectMode disconnectMode, ref System.Array custom)
+		{
+		}
+
 		/// <summary>Implements the OnAddInsUpdate method of the IDTExtensibility2 interface. Receives notification when the collection of Add-ins has changed.</summary>
 		/// <param term='custom'>Array of parameters that are host application specific.</param>
 		/// <seealso class='IDTExtensibility2' />		
@@ -102,12 +148,12 @@ namespace ELLELIAAddin
 			// while another process is still running"
 			Type type=typeof(System.Windows.Forms.Control);
 			type=type.GetNestedType("ActiveXImpl",BindingFlags.Static | BindingFlags.NonPublic);
-			FieldInfo info=type.GetField("globalActiveXCount",BindingFlags.Static | BindingFlags.NonPublic);
+			FieldInfo info=type == null ? null : type.GetField("globalActiveXCount",BindingFlags.Static | BindingFlags.NonPublic);
 			// Reflection into a non-public framework field: this bumps the static ActiveXImpl
 			// counter so that hosting the job view control as an ActiveX tool window does not
-			// throw; if the framework renames the nested type or field, GetNestedType or GetField
-			// returns null and the next line throws.
-			info.SetValue(null,(int)info.GetValue(null)+1);
+			// throw. A framework without that field (Mono hosts no ActiveX) is left as it is.
+			if (info != null)
+				info.SetValue(null,(int)info.GetValue(null)+1);
 
 			// Now we create the SyroBex UI
 			object controlObject = null;

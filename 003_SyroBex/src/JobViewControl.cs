@@ -40,7 +40,7 @@ namespace SyroBex {
 
   public delegate void ClearNodesHandler(TreeNodeCollection nodes);
 
-  public delegate void SelectNodeHandler(TreeNode node);
+  public delegate void SelectNodeHandler(TreeView tree, TreeNode node);
 
   public class JobViewControl : System.Windows.Forms.UserControl {
 

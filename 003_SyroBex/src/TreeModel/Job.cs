@@ -153,7 +153,7 @@ namespace SyroBex.TreeModel {
 		    if ((jvc.LastSentJobTicket != "" && jvc.LastSentJobTicket == ticket) || 
 			(jvc.LastSentJobNode != null && jvc.LastSentJobNode == this)) {
 		      jvc.showCompilerResult(this, r);
-                      jvc.Tree.Invoke(new SelectNodeHandler(selectNodeCallback), new object[] { r });
+                      jvc.Tree.Invoke(new SelectNodeHandler(selectNodeCallback), new object[] { jvc.Tree, r });
 		    }
 		} catch (System.InvalidOperationException) {
 		  // ignore exceptions for invisible JobViewControls
@@ -190,8 +190,8 @@ namespace SyroBex.TreeModel {
       childs.Add(node);
     }
 
-    void selectNodeCallback(TreeNode node) {
-      node.TreeView.SelectedNode = node;
+    void selectNodeCallback(TreeView tree, TreeNode node) {
+      tree.SelectedNode = node;
     }
 
     public string Ticket {
