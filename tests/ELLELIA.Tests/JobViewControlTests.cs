@@ -21,7 +21,7 @@ namespace ELLELIA.Tests
         }
 
         [Fact]
-        public void OptionsOkStoresTheSettingsThatTheNextLoadReadsBack()
+        public void OptionsAndAdvancedOptionsOkStoreTheSettingsThatTheNextLoadReadsBack()
         {
             using (ViewHost host = new ViewHost())
             {
@@ -30,6 +30,12 @@ namespace ELLELIA.Tests
                     f.Controls["textBoxLogin"].Text = "alice";
                     f.Controls["textBoxPassword"].Text = "secret";
                     f.Controls["textBoxExperimentService"].Text = "http://127.0.0.1:1/e.asmx";
+                    ViewHost.OnNextForm<AdvancedOptionsForm>(delegate(AdvancedOptionsForm a)
+                    {
+                        ((NumericUpDown)a.Controls["tabControl1"].Controls["tabPage1"].Controls["numericUpDown1"]).Value = 9;
+                        ((Button)a.Controls["okbutton"]).PerformClick();
+                    });
+                    ((Button)f.Controls["advancedbutton"]).PerformClick();
                     ((Button)f.Controls["okbutton"]).PerformClick();
                 });
                 host.View.showOptions();
@@ -38,10 +44,25 @@ namespace ELLELIA.Tests
                 Configuration stored = (Configuration)ConfigurationManager.load(new FileInfo(host.ConfigFile));
                 Assert.Equal("alice", stored.Login);
                 Assert.Equal("secret", stored.Password);
+                Assert.Equal(9, stored.RefreshInterval);
 
                 host.View.loadConfiguration();
                 Assert.Equal("Configuration loaded.", host.Log[host.Log.Count - 1]);
                 Assert.Equal("http://127.0.0.1:1/e.asmx", host.View.ExpService.Url);
+            }
+        }
+
+        [Fact]
+        public void DeadServiceIsLoggedAndTriedAgain()
+        {
+            using (ViewHost host = new ViewHost(delegate(Configuration config)
+            {
+                config.ELLELIAExperimentService = "http://127.0.0.1:1/dclv2/dclexperimentservice/dclexperimentservice.asmx";
+                config.RefreshInterval = 1;
+            }))
+            {
+                host.View.startUpdateProcess();
+                Assert.True(ViewHost.WaitFor(delegate { return host.Log.Contains("Could not connect to ELLELIA WebService. Will try again in 1 seconds."); }, 20));
             }
         }
 
