@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Reflection;
 using System.Windows.Forms;
 using SyroBex;
 using SyroBex.Events;
@@ -42,6 +43,26 @@ namespace ELLELIA.Tests
             return host.View.getJob(ticket);
         }
 
+        /// <summary>
+        /// Clicks the named button of the next message box; the array gets the box's caption and text.
+        /// </summary>
+        static string[] AnswerMessageBox(string button)
+        {
+            string[] shown = new string[2];
+            ViewHost.OnNextForm<Form>(delegate(Form box)
+            {
+                shown[0] = box.Text;
+                // Mono's message box draws its text itself and hands it out only to accessibility clients.
+                shown[1] = (string)box.GetType().GetProperty("UIAMessage", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box, null);
+                Button answer = null;
+                foreach (Control c in box.Controls)
+                    if (c.Text == button)
+                        answer = (Button)c;
+                answer.PerformClick();
+            });
+            return shown;
+        }
+
         [Fact]
         public void JobSentToTheSelectedExperimentFinishesWithItsResults()
         {
@@ -79,6 +100,45 @@ namespace ELLELIA.Tests
                 host.View.cancelJob();
                 WaitForStatus(host, second, Job.StatusKind.Canceled);
                 Assert.Contains("Job canceled with ticket " + second + ".", host.Log.ToArray());
+            }
+        }
+
+        [Fact]
+        public void FinishedJobIsDeletedWithItsTicketOnlyWhenConfirmed()
+        {
+            using (ViewHost host = StartView(ServicesHost.Password))
+            {
+                string ticket = Send(host, "Lego Simulator", GoodCode);
+                Job job = WaitForStatus(host, ticket, Job.StatusKind.Finished);
+                TreeNode experiment = job.Parent;
+                host.View.Tree.SelectedNode = job;
+                string[] asked = AnswerMessageBox("No");
+                host.View.deleteJob();
+                Assert.Equal(new string[] { "Confirmation", "Are you sure you want to delete the selected ticket and its job?" }, asked);
+                Assert.False(ViewHost.WaitFor(delegate { return host.View.getJob(ticket) != job; }, 3));
+
+                host.View.Tree.SelectedNode = job;
+                AnswerMessageBox("Yes");
+                host.View.deleteJob();
+                Assert.Contains("Job deleted with ticket " + ticket + ".", host.Log.ToArray());
+                Assert.False(experiment.Nodes.Contains(job));
+                host.Log.Clear();
+                Assert.True(ViewHost.WaitFor(delegate { return host.Log.Contains("No tickets available."); }, 10));
+                Assert.Null(host.View.getJob(ticket));
+            }
+        }
+
+        [Fact]
+        public void ShowTicketShowsTheSelectedJobsTicket()
+        {
+            using (ViewHost host = StartView(ServicesHost.Password))
+            {
+                string ticket = Send(host, "Pendulum", GoodCode);
+                Assert.True(ViewHost.WaitFor(delegate { return host.View.getJob(ticket) != null; }, 20));
+                host.View.Tree.SelectedNode = host.View.getJob(ticket);
+                string[] shown = AnswerMessageBox("OK");
+                host.View.showTicket();
+                Assert.Equal(new string[] { "Ticket ID", ticket }, shown);
             }
         }
 

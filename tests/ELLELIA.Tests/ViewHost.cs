@@ -63,7 +63,7 @@ namespace ELLELIA.Tests
         }
 
         /// <summary>
-        /// Runs act on the next shown form of type T, from the modal loop that shows it.
+        /// Runs act on the next modal form of type T, from the modal loop that shows it.
         /// </summary>
         public static void OnNextForm<T>(Action<T> act) where T : Form
         {
@@ -72,7 +72,7 @@ namespace ELLELIA.Tests
             timer.Tick += delegate
             {
                 foreach (Form f in Application.OpenForms)
-                    if (f is T && f.Visible)
+                    if (f is T && f.Visible && f.Modal)
                     {
                         timer.Stop();
                         act((T)f);
