@@ -20,14 +20,7 @@ namespace ELLELIA.Tests
 
         public AddinHost(Action<Configuration> settings)
         {
-            Directory.CreateDirectory(Path.Combine(Home, ".dcladdin"));
-            Environment.SetEnvironmentVariable("HOME", Home);
-            if (settings != null)
-            {
-                Configuration config = new Configuration(Path.Combine(Path.Combine(Home, ".dcladdin"), "dcladdin.config"));
-                settings(config);
-                ConfigurationManager.store(config, new FileInfo(config.ConfigFile));
-            }
+            ViewHost.UseHome(Home, settings);
             AddIn.OnConnection(Dte, ext_ConnectMode.ext_cm_Startup, new AddIn("ELLELIAAddin.Connect", AddIn), ref custom);
             AddIn.OnStartupComplete(ref custom);
             Dte.MainWindow.Show();

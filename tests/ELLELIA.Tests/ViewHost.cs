@@ -24,15 +24,7 @@ namespace ELLELIA.Tests
         /// <param name="settings">changes made to the settings file before the view loads it</param>
         public ViewHost(Action<Configuration> settings)
         {
-            Directory.CreateDirectory(Home);
-            Environment.SetEnvironmentVariable("HOME", Home);
-            if (settings != null)
-            {
-                Directory.CreateDirectory(Path.Combine(Home, ".dcladdin"));
-                Configuration config = new Configuration(ConfigFile);
-                settings(config);
-                ConfigurationManager.store(config, new FileInfo(ConfigFile));
-            }
+            UseHome(Home, settings);
             View = new JobViewControl();
             View.LogMessage += delegate(object sender, SyroBex.Events.MessageEvent e) { Log.Add(e.Message); };
             View.Dock = DockStyle.Fill;
@@ -44,6 +36,23 @@ namespace ELLELIA.Tests
         public string ConfigFile
         {
             get { return Path.Combine(Path.Combine(Home, ".dcladdin"), "dcladdin.config"); }
+        }
+
+        /// <summary>
+        /// Points HOME at a fresh folder; settings, when given, change the settings file stored there first.
+        /// </summary>
+        public static void UseHome(string home, Action<Configuration> settings)
+        {
+            Directory.CreateDirectory(home);
+            Environment.SetEnvironmentVariable("HOME", home);
+            if (settings != null)
+            {
+                FileInfo file = new FileInfo(Path.Combine(Path.Combine(home, ".dcladdin"), "dcladdin.config"));
+                file.Directory.Create();
+                Configuration config = new Configuration(file.FullName);
+                settings(config);
+                ConfigurationManager.store(config, file);
+            }
         }
 
         /// <summary>
