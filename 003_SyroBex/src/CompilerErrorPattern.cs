@@ -22,17 +22,17 @@ namespace SyroBex
         public String ErrorRegexp
         {
             get { return errorRegexp; }
-            set { errorRegexp = value; }
+            set { errorRegexp = value; error = null; }
         }
         public String WarningRegexp
         {
             get { return warningRegexp; }
-            set { warningRegexp = value; }
+            set { warningRegexp = value; warning = null; }
         }
         public String ExtraLineRegexp
         {
             get { return extraLineRegexp; }
-            set { extraLineRegexp = value; }
+            set { extraLineRegexp = value; extraLine = null; }
         }
 
         /// <summary>
@@ -70,7 +70,7 @@ namespace SyroBex
         }
         /// <summary>
         /// A null or empty string leaves that expression null, which turns off that kind of match.
-        /// Each expression is built only once.
+        /// Each expression is built once; setting its string drops it, so it is built anew.
         /// </summary>
         private void CompileRegexps()
         {

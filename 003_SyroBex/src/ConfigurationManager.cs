@@ -18,14 +18,15 @@ namespace SyroBex
 		{
 			try	{
 
-				Stream f = File.Open(file.FullName, FileMode.Open, FileAccess.Read);
-				SoapFormatter F = new SoapFormatter();
+				using (Stream f = File.Open(file.FullName, FileMode.Open, FileAccess.Read)) {
+					SoapFormatter F = new SoapFormatter();
 
-				object obj = F.Deserialize(f);
+					object obj = F.Deserialize(f);
 
-				f.Close();
+					f.Close();
 
-				return obj;
+					return obj;
+				}
 
 			} catch (Exception) {
 
@@ -42,14 +43,15 @@ namespace SyroBex
 		{
 			try {
 
-				Stream f = File.Open(file.FullName, FileMode.Create, FileAccess.Write);
-				SoapFormatter F = new SoapFormatter();
+				using (Stream f = File.Open(file.FullName, FileMode.Create, FileAccess.Write)) {
+					SoapFormatter F = new SoapFormatter();
 
-				F.Serialize(f, obj);
+					F.Serialize(f, obj);
 				
-				f.Close();
+					f.Close();
 
-				return true;
+					return true;
+				}
 
 			} catch (Exception) {
 

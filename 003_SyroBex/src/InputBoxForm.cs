@@ -15,12 +15,13 @@ namespace SyroBex {
     /// callers can tell a cancel from an empty entry, which returns "".
     /// </summary>
     public static string ShowInputBox(string caption, string labeltext, string definput) {
-      InputBoxForm inputform = new InputBoxForm(caption,labeltext,definput);
-      // OK comes from okbutton's DialogResult, and Enter triggers it as the AcceptButton.
-      if (inputform.ShowDialog()==DialogResult.OK)
-	return inputform.InputText;
-      else
-	return null;
+      using (InputBoxForm inputform = new InputBoxForm(caption,labeltext,definput)) {
+	// OK comes from okbutton's DialogResult, and Enter triggers it as the AcceptButton.
+	if (inputform.ShowDialog()==DialogResult.OK)
+	  return inputform.InputText;
+	else
+	  return null;
+      }
     }
     
     /// <summary>

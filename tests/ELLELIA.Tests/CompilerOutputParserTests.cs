@@ -77,6 +77,16 @@ namespace ELLELIA.Tests
         }
 
         [Fact]
+        public void PatternEditedAfterItsExpressionWasBuiltMatchesTheNewExpression()
+        {
+            Configuration config = new Configuration("unused");
+            ((CompilerErrorPattern)config.ErrorPatterns[0]).ErrorRegexp = "^(?<filename>\\w+)!(?<line>\\d+)$";
+            CompilerOutputItem[] items = new CompilerOutputParser(config.ErrorPatterns, config.CodeLinesOverhead).Parse(null, "T1", "main!9");
+            Assert.Single(items);
+            Assert.Equal("main", items[0].Filename);
+        }
+
+        [Fact]
         public void UnmatchedLinesBadLineNumbersAndEmptyOutputGiveNoItems()
         {
             Assert.Empty(Parse("Pendulum", "Compilation failed: 1 error(s), 0 warnings\n"));
