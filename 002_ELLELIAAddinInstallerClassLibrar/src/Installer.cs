@@ -89,19 +89,27 @@ namespace ELLELIAAddinInstallerClassLibrary
 			catch (Exception e)
 			{
 				System.Diagnostics.Trace.WriteLine("Uninstall exception: " + e.Message);
-				// Still closes the environment, so a failed uninstall does not leave it running.
-				if (applicationObject != null)
+				// Still closes the environment, so a failed uninstall does not leave it running. An
+				// environment that already quit or broke fails here too, and that is only traced.
+				try
 				{
-					applicationObject.Quit();
-				}
+					if (applicationObject != null)
+					{
+						applicationObject.Quit();
+					}
 
-				if (applicationObject != null)
-				{
-					System.Runtime.InteropServices.Marshal.ReleaseComObject(applicationObject);
+					if (applicationObject != null)
+					{
+						System.Runtime.InteropServices.Marshal.ReleaseComObject(applicationObject);
+					}
+					if (globalObject != null && System.Runtime.InteropServices.Marshal.IsComObject(globalObject))
+					{
+						System.Runtime.InteropServices.Marshal.ReleaseComObject(globalObject);
+					}
 				}
-				if (globalObject != null && System.Runtime.InteropServices.Marshal.IsComObject(globalObject))
+				catch (Exception closeException)
 				{
-					System.Runtime.InteropServices.Marshal.ReleaseComObject(globalObject);
+					System.Diagnostics.Trace.WriteLine("Uninstall exception: " + closeException.Message);
 				}
 			}
 			// Runs on both success and failure.
