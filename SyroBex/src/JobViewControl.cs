@@ -452,8 +452,7 @@ namespace SyroBex {
 	  {
 	    try
 	      {
-		string content = "";
-		content = experimentWebService.GetStringResult(ticket, resultName);
+		string content = experimentWebService.GetStringResult(ticket, resultName);
 		// Results named exactly "Compiler Output" are parsed into items and raised as a compiler
 		// event. The experiment name comes from the Job node's parent in the tree.
 		if (selectedResult.Name=="Compiler Output") {
@@ -974,7 +973,7 @@ namespace SyroBex {
       // With useSelectedNode set and an experiment node selected, the job goes to that experiment,
       // or nothing is sent when Exists is false. In all other cases the user picks from the
       // existing experiments.
-      if (treeView1.SelectedNode is ExperimentType && useSelectedNode!=false) {
+      if (treeView1.SelectedNode is ExperimentType && useSelectedNode) {
 	if (((ExperimentType)treeView1.SelectedNode).Exists)
 	  return sendJob(((ExperimentType)treeView1.SelectedNode).Name, jobCode);
       }
@@ -1171,9 +1170,7 @@ namespace SyroBex {
 	else {
 	  try
 	    {
-	      string content = "";
-	      content = experimentWebService.GetStringResult(ticket, rt.Name);
-	      return content;
+	      return experimentWebService.GetStringResult(ticket, rt.Name);
 	    }
 	  catch(SoapException e)
 	    {
@@ -1220,8 +1217,7 @@ namespace SyroBex {
 	if (result.Name=="Compiler Output") {
 	  try
 	    {
-	      string content = "";
-	      content = experimentWebService.GetStringResult(job.Ticket, result.Name);
+	      string content = experimentWebService.GetStringResult(job.Ticket, result.Name);
 	      string experimentName = "";
 	      // A job that has no parent node in the tree gets its experiment name from the service.
 	      // If that call fails the name stays null and parsing still goes ahead.
