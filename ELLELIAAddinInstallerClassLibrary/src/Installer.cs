@@ -67,17 +67,17 @@ namespace ELLELIAAddinInstallerClassLibrary
 
 				// Each delete runs in turn. If one throws, the remaining commands are left and
 				// control goes to the catch block.
-				EnvDTE.Command execJobCommand = commands.Item(COMMAND_EXEC_JOB, -1);
-				execJobCommand.Delete();
-				System.Runtime.InteropServices.Marshal.ReleaseComObject(execJobCommand);
+				EnvDTE.Command command = commands.Item(COMMAND_EXEC_JOB, -1);
+				command.Delete();
+				System.Runtime.InteropServices.Marshal.ReleaseComObject(command);
 
-				execJobCommand = commands.Item(COMMAND_OPTIONS, -1);
-				execJobCommand.Delete();
-				System.Runtime.InteropServices.Marshal.ReleaseComObject(execJobCommand);
+				command = commands.Item(COMMAND_OPTIONS, -1);
+				command.Delete();
+				System.Runtime.InteropServices.Marshal.ReleaseComObject(command);
 
-				execJobCommand = commands.Item(COMMAND_SHOW_JOB_VIEW, -1);
-				execJobCommand.Delete();
-				System.Runtime.InteropServices.Marshal.ReleaseComObject(execJobCommand);
+				command = commands.Item(COMMAND_SHOW_JOB_VIEW, -1);
+				command.Delete();
+				System.Runtime.InteropServices.Marshal.ReleaseComObject(command);
 				
 				// Quit must come before the release, since the reference cannot be used
 				// afterwards.

@@ -30,7 +30,7 @@ namespace SyroBex
         /// <returns>a list of CompilerOutputItems</returns>
         public CompilerOutputItem[] Parse(String experiment, String ticket, String output)
         {
-            ArrayList vec = new ArrayList();
+            ArrayList items = new ArrayList();
             int overhead;
             String[] lines;
             Regex r;
@@ -82,7 +82,7 @@ namespace SyroBex
                         cur.ExtraMessage = extraLine;
                         cur.Line = cur.Line - overhead;
                         cur.Ticket = ticket;
-                        vec.Add(cur);
+                        items.Add(cur);
                         cep = null;
                         cur = null;
                         // The extra line is used up and is not tested as a new item.
@@ -91,7 +91,7 @@ namespace SyroBex
                     // add the preceeding error/warning to the list
                     cur.Line = cur.Line - overhead;
                     cur.Ticket = ticket;
-                    vec.Add(cur);
+                    items.Add(cur);
                     cep = null;
                     cur = null;
                 }
@@ -114,9 +114,9 @@ namespace SyroBex
             {
                 cur.Line = cur.Line - overhead;
                 cur.Ticket = ticket;
-                vec.Add(cur);
+                items.Add(cur);
             }
-            return (CompilerOutputItem[])vec.ToArray(typeof(CompilerOutputItem));
+            return (CompilerOutputItem[])items.ToArray(typeof(CompilerOutputItem));
         }
     }
 }

@@ -19,9 +19,9 @@ namespace SyroBex
 			try	{
 
 				using (Stream f = File.Open(file.FullName, FileMode.Open, FileAccess.Read)) {
-					SoapFormatter F = new SoapFormatter();
+					SoapFormatter formatter = new SoapFormatter();
 
-					object obj = F.Deserialize(f);
+					object obj = formatter.Deserialize(f);
 
 					f.Close();
 
@@ -44,9 +44,9 @@ namespace SyroBex
 			try {
 
 				using (Stream f = File.Open(file.FullName, FileMode.Create, FileAccess.Write)) {
-					SoapFormatter F = new SoapFormatter();
+					SoapFormatter formatter = new SoapFormatter();
 
-					F.Serialize(f, obj);
+					formatter.Serialize(f, obj);
 				
 					f.Close();
 
