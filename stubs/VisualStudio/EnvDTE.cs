@@ -442,7 +442,8 @@ namespace EnvDTE
 
 		public void SelectAll()
 		{
-			document.Ui(delegate { document.box.SelectAll(); return null; });
+			// Mono's SelectAll selects nothing while the box has the focus; Select over the whole text does.
+			document.Ui(delegate { document.box.Select(0, document.box.Text.Length); return null; });
 		}
 
 		public void StartOfDocument(bool Extend)

@@ -140,7 +140,11 @@ namespace EnvDTE
 				return;
 			dte.events.windowEvents.RaiseClosing(closing);
 			activeDocument = null;
-			documents.TabPages.Remove((TabPage)closing.page);
+			TabPage page = (TabPage)closing.page;
+			// Mono's TabControl throws when the removed page still holds the focused editor, so the
+			// editor is taken out first.
+			page.Controls.Clear();
+			documents.TabPages.Remove(page);
 		}
 
 		void tasks_DoubleClick(object sender, EventArgs e)
